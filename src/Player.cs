@@ -68,15 +68,16 @@ public abstract class Player : MonoBehaviourPun
 
     /// <summary>
     /// Input callbacks are bound here, before OnEnable turns the action map on, so controls exists
-    /// by the time it is enabled.
+    /// by the time it is enabled. Every player object hears the input; Ultimate and StartDash act
+    /// at once, so they run for the owner only.
     /// </summary>
     private void Awake()
     {
         controls = new InputMaster();
         controls.Player.Shoot.started += ctx => attacking = true;
         controls.Player.Shoot.canceled += ctx => attacking = false;
-        controls.Player.Ultimate.performed += ctx => Ultimate();
-        controls.Player.Dash.performed += ctx => StartDash();
+        controls.Player.Ultimate.performed += ctx => { if (photonView.IsMine) Ultimate(); };
+        controls.Player.Dash.performed += ctx => { if (photonView.IsMine) StartDash(); };
         controls.Player.Move.performed += ctx => move = ctx.ReadValue<Vector2>();
         controls.Player.Move.canceled += ctx => move = Vector2.zero;
     }
