@@ -148,9 +148,7 @@ public class Program : IPunPrefabPool
                         enemy.GetComponent<Enemy>().setStartParams(w.Contains("ghost"), w.Contains("range"), w.Contains("boss"));
                         break;
                     case "boost": enemy.GetComponent<Enemy>().boostEnemy(int.Parse(w[1]), int.Parse(w[2])); break;
-                    case "player":
-                        PhotonNetwork.PrefabPool.Instantiate("Ranger", new Vector3(float.Parse(w[1]), float.Parse(w[2]), 0), Quaternion.identity).GetComponent<PhotonView>().IsMine = false;
-                        break;
+                    case "player": OtherPlayer(new Vector3(float.Parse(w[1]), float.Parse(w[2]), 0)); break;
                     case "show": Show(player); break;
                     default: Console.WriteLine(Help); break;
                 }
@@ -162,6 +160,16 @@ public class Program : IPunPrefabPool
         }
         if (!PhotonNetwork.IsConnected)
             Console.WriteLine("Die Verbindung ist getrennt: kein Spieler mehr am Leben.");
+    }
+
+    /// <summary>
+    /// A Ranger of another client, as the network brings it through the prefab pool.
+    /// </summary>
+    public static GameObject OtherPlayer(Vector3 position)
+    {
+        GameObject other = PhotonNetwork.PrefabPool.Instantiate("Ranger", position, Quaternion.identity);
+        other.GetComponent<PhotonView>().IsMine = false;
+        return other;
     }
 
     public static void Press(string path)

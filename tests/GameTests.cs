@@ -189,8 +189,7 @@ public class GameTests
     [Fact]
     public void EnemiesInFogHitHarder()
     {
-        GameObject other = PhotonNetwork.PrefabPool.Instantiate("Ranger", new Vector3(-15, -10, 0), Quaternion.identity);
-        other.GetComponent<PhotonView>().IsMine = false;
+        GameObject other = Program.OtherPlayer(new Vector3(-15, -10, 0));
         Spawn(-15, -12);
         Assert.Equal(4, FirstBlow(other));
     }
@@ -281,8 +280,7 @@ public class GameTests
     [Fact]
     public void OnlyTheOwnersInputActs()
     {
-        GameObject other = PhotonNetwork.PrefabPool.Instantiate("Ranger", new Vector3(5, 5, 0), Quaternion.identity);
-        other.GetComponent<PhotonView>().IsMine = false;
+        GameObject other = Program.OtherPlayer(new Vector3(5, 5, 0));
         Run(1);
         Aim(-10, 0);
         Stick(0, 1);
