@@ -132,8 +132,8 @@ public class Program : IPunPrefabPool
             {
                 switch (w[0])
                 {
-                    case "mouse": InputSystem.Set("<Mouse>/position", new Vector2(float.Parse(w[1]), float.Parse(w[2]))); break;
-                    case "move": InputSystem.Set("<Gamepad>/leftStick", new Vector2(float.Parse(w[1]), float.Parse(w[2]))); break;
+                    case "mouse": InputSystem.Set("<Mouse>/position", At(w)); break;
+                    case "move": InputSystem.Set("<Gamepad>/leftStick", At(w)); break;
                     case "shoot": InputSystem.Set("<Mouse>/leftButton", 1f); break;
                     case "stop": InputSystem.Set("<Mouse>/leftButton", 0f); break;
                     case "dash": Press("<Keyboard>/space"); break;
@@ -144,11 +144,11 @@ public class Program : IPunPrefabPool
                         break;
                     case "upgrade": player.GetComponent<Player>().upgradePlayer(line.Trim().Substring(8)); break;
                     case "enemy":
-                        enemy = PhotonNetwork.Instantiate("Enemy", new Vector3(float.Parse(w[1]), float.Parse(w[2]), 0), Quaternion.identity);
+                        enemy = PhotonNetwork.Instantiate("Enemy", At(w), Quaternion.identity);
                         enemy.GetComponent<Enemy>().setStartParams(w.Contains("ghost"), w.Contains("range"), w.Contains("boss"));
                         break;
                     case "boost": enemy.GetComponent<Enemy>().boostEnemy(int.Parse(w[1]), int.Parse(w[2])); break;
-                    case "player": OtherPlayer(new Vector3(float.Parse(w[1]), float.Parse(w[2]), 0)); break;
+                    case "player": OtherPlayer(At(w)); break;
                     case "show": Show(player); break;
                     default: Console.WriteLine(Help); break;
                 }
@@ -161,6 +161,8 @@ public class Program : IPunPrefabPool
         if (!PhotonNetwork.IsConnected)
             Console.WriteLine("Die Verbindung ist getrennt: kein Spieler mehr am Leben.");
     }
+
+    private static Vector2 At(string[] w) => new Vector2(float.Parse(w[1]), float.Parse(w[2]));
 
     /// <summary>
     /// A Ranger of another client, as the network brings it through the prefab pool.
