@@ -126,7 +126,7 @@ public class Enemy : MonoBehaviourPun
         }
         float distanceToTarget = Vector2.Distance(target.transform.position, transform.position);
         
-        float rangeToDodge = rangeUnit ? attackRange/3 : attackRange/6;
+        float rangeToDodge = rangeUnit ? attackRange/3f : attackRange/6f;
         float rangeToAttack = rangeUnit ? attackRange : attackRange ;
         
         // Attack weight grows with distance squared, dodge weight only linearly, so far targets

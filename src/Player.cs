@@ -271,10 +271,9 @@ public abstract class Player : MonoBehaviourPun
 
     private void StartDash()
     {
-        // The dash animation flag is set even when the dash is still on cooldown.
-        animator.SetBool("Dashing", true);
         if (timeTillDashAvailable == 0)
         {
+            animator.SetBool("Dashing", true);
             currentlyDashing = true;
             dashTimeLeft = dashDurationInSeconds;
             timeTillDashAvailable = dashCoolDownInSeconds;
