@@ -127,7 +127,7 @@ public class Enemy : MonoBehaviourPun
         float distanceToTarget = Vector2.Distance(target.transform.position, transform.position);
         
         float rangeToDodge = rangeUnit ? attackRange/3f : attackRange/6f;
-        float rangeToAttack = rangeUnit ? attackRange : attackRange ;
+        float rangeToAttack = attackRange;
         
         // Attack weight grows with distance squared, dodge weight only linearly, so far targets
         // lean to Follow and close ones to Flee. At distance 2 the weights are about 4+4 against
