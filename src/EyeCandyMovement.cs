@@ -39,7 +39,7 @@ public class EyeCandyMovement : MonoBehaviour
             restCooldown = changeDirCooldown;
             dir = new Vector2(speed * Random.Range(-1f, 1f), speed * Random.Range(-1f, 1f));
         }
-        transform.Translate(new Vector2(dir.x, dir.y) * Time.deltaTime, Space.World);
+        transform.Translate(dir * Time.deltaTime, Space.World);
         Rotate(dir);
 
         // Keeps the creature inside the map border bounds read in Start.
